@@ -92,6 +92,7 @@ public class ArmyInit : MonoBehaviour
             // Picks one of the first five prefabs; the cost is read from the unshifted prefab, the
             // spawned one is shifted by dinoEnemy.
             int ind = Random.Range(0, 5);
+            iter++;
             
             Bot b = enemyArmy[ind].GetComponent<Bot>();
 
