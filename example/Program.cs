@@ -104,8 +104,8 @@ public static class Program
         var slots = Object.FindObjectsOfType<BoxCollider>().Where(c => c.tag == "Slot").Select(c => (c.transform.position, c.GetComponentInChildren<SpriteRenderer>()));
         if (slots.Any())
             Show("slots:" + string.Concat(slots.Select(s => $" {s.position.x},{s.position.z}" + (s.Item2.enabled ? "=" + s.Item2.sprite.name : ""))));
-        foreach (var b in Object.FindObjectsOfType<Bot>().Where(b => b.hp > 0))
-            Show($"{b.team} {b.gameObject.name} hp {b.hp}/{b.maxHp} at {b.transform.position}");
+        foreach (var b in Object.FindObjectsOfType<Bot>())
+            Show($"{b.team} {b.gameObject.name} " + (b.hp > 0 ? $"hp {b.hp}/{b.maxHp}" : b.transform.GetChild(0).GetComponent<Animator>().trigger) + $" at {b.transform.position}");
         foreach (var s in Object.FindObjectsOfType<Spear>())
             Show($"spear at {s.transform.position}");
         foreach (var a in Object.FindObjectsOfType<AudioSource>())

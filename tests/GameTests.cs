@@ -60,6 +60,7 @@ public class GameTests : IDisposable
         Kill(Team.TEAM_2);
         Assert.DoesNotContain("You won", Do("wait 1"));
         Assert.Contains("coinsWin: +$" + payout, Do("wait 1"));
+        Assert.Equal(40 + payout, Controller.coinsGl);
         return payout;
     }
 
@@ -171,21 +172,32 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Battle_UnitsCloseIn_HitOncePerSecond_DieAndGo_SpearsFly()
+    public void Battle_UnitsCloseInTurnAndHitOncePerSecond_DieAndGo_SpearsFly()
     {
         ToShop();
         Do("press buy1", "tap -6 0", "press play");
         var archer = Units(Team.TEAM_1).Single();
-        float gap = Units(Team.TEAM_2).Min(e => Vector3.Distance(e.transform.position, archer.transform.position));
+        var facing = archer.transform.rotation * Vector3.forward;
+        var starts = Units(Team.TEAM_2).Select(e => e.transform.position.x).ToArray();
+
+        var target = Until(() => Units(Team.TEAM_2).FirstOrDefault(e => e.hp < e.maxHp));
+        Assert.True(archer.transform.position.x > -5 && Units(Team.TEAM_2).Select(e => e.transform.position.x).Min() < starts.Min());
+        Vector3 now = archer.transform.rotation * Vector3.forward, to = target.transform.position - archer.transform.position;
+        Assert.True(Vector3.Distance(now, facing) > 0.001f);
+        Assert.True((now.x * to.x + now.y * to.y + now.z * to.z) / Vector3.Distance(to, default) > 0.9f);
+        float enemyHp = ArmyInit.Instance.curEnemyHp;
+        Program.Wait(0.9f);
+        Assert.Equal(enemyHp, ArmyInit.Instance.curEnemyHp);
+        Assert.True(ArmyInit.Instance.fillEnemy.fillAmount < 1);
+        Until(() => ArmyInit.Instance.curEnemyHp < enemyHp ? archer : null);
+
         var spear = Until(() => Object.FindObjectsOfType<Spear>().FirstOrDefault());
-        Assert.True(Units(Team.TEAM_2).Min(e => Vector3.Distance(e.transform.position, archer.transform.position)) < gap);
-        Assert.Contains(Object.FindObjectsOfType<Bot>(), b => b.hp < b.maxHp);
         Program.Wait(1.1f);
         Assert.True(spear == null);
-        Assert.True(ArmyInit.Instance.fillEnemy.fillAmount < 1);
+        Until(() => Object.FindObjectsOfType<Bot>().FirstOrDefault(b => b.team == Team.TEAM_1 && b.hp < b.maxHp));
 
         var dead = Until(() => Object.FindObjectsOfType<Bot>().FirstOrDefault(b => b.hp <= 0));
-        Assert.Equal("Die", dead.transform.GetChild(0).GetComponent<Animator>().trigger);
+        Assert.Contains($"{dead.team} {dead.gameObject.name} Die at", Program.Screen());
         Program.Wait(2.9f);
         Assert.False(dead == null);
         Program.Wait(0.2f);
@@ -234,6 +246,7 @@ public class GameTests : IDisposable
         var first = Units(Team.TEAM_1).Single();
         Assert.Contains("buttons: resume restart menu\n", Do("press pause"));
         Assert.Contains("buttons: pause\n", Do("press resume"));
+        Assert.False(Object.FindObjectsOfType<UIController>().Single().pause.activeSelf);
         Do("press pause", "press restart");
         Assert.True(first == null);
         Assert.Equal("unit0", Units(Team.TEAM_1).Single().gameObject.name);

@@ -30,7 +30,7 @@ namespace UnityEngine
         internal N.Quaternion q;
         Quaternion(N.Quaternion q) => this.q = q;
 
-        public static Quaternion identity => new(N.Quaternion.Identity);
+        internal static Quaternion identity => new(N.Quaternion.Identity);
 
         /// <summary>Degrees about z, then x, then y, as Unity turns them.</summary>
         public static Quaternion Euler(Vector3 e) => new(N.Quaternion.CreateFromYawPitchRoll(e.y * Mathf.Deg2Rad, e.x * Mathf.Deg2Rad, e.z * Mathf.Deg2Rad));
@@ -59,7 +59,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new();
         Transform parentTransform;
         public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        internal Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
         public Transform parent

@@ -4,7 +4,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public float speed = 1;
-        /// <summary>The trigger set last, for the host's screen.</summary>
+        /// <summary>The trigger set last, for the host's screen (a dying unit shows Die).</summary>
         public string trigger;
 
         public void SetBool(string name, bool value) { }

@@ -101,8 +101,10 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
-        internal override bool Dead => dead || gameObject.Dead;
+        GameObject owner;
+        // As in Unity, a destroyed component no longer reaches its object.
+        public GameObject gameObject { get => owner.dead ? throw new InvalidOperationException("The object has been destroyed.") : owner; internal set => owner = value; }
+        internal override bool Dead => dead || owner.Dead;
         public Transform transform => gameObject.transform;
         public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
