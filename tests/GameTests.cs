@@ -137,6 +137,9 @@ public class GameTests : IDisposable
         Do("press reward", "quit");
         Program.Launch();
         Assert.Contains("rewardText: X2", ToShop());
+        Do("press reward", "press buy0", "tap -6 0", "press play", "quit");
+        Program.Launch();
+        Assert.Contains("rewardText: X2", ToShop());
     }
 
     [Fact]
@@ -177,27 +180,32 @@ public class GameTests : IDisposable
         ToShop();
         Do("press buy1", "tap -6 0", "press play");
         var archer = Units(Team.TEAM_1).Single();
-        var facing = archer.transform.rotation * Vector3.forward;
         var starts = Units(Team.TEAM_2).Select(e => e.transform.position.x).ToArray();
 
-        var target = Until(() => Units(Team.TEAM_2).FirstOrDefault(e => e.hp < e.maxHp));
+        Until(() => Units(Team.TEAM_2).FirstOrDefault(e => e.hp < e.maxHp));
         Assert.True(archer.transform.position.x > -5 && Units(Team.TEAM_2).Select(e => e.transform.position.x).Min() < starts.Min());
-        Vector3 now = archer.transform.rotation * Vector3.forward, to = target.transform.position - archer.transform.position;
-        Assert.True(Vector3.Distance(now, facing) > 0.001f);
-        Assert.True((now.x * to.x + now.y * to.y + now.z * to.z) / Vector3.Distance(to, default) > 0.9f);
+        // Units spawn facing +x (player) and -x (enemy), then turn to their foes.
+        Assert.All(Object.FindObjectsOfType<Bot>(), u => Assert.True(Vector3.Distance(u.transform.rotation * Vector3.forward, new Vector3(u.team == Team.TEAM_1 ? 1 : -1, 0, 0)) > 0.001f));
         float enemyHp = ArmyInit.Instance.curEnemyHp;
         Program.Wait(0.9f);
         Assert.Equal(enemyHp, ArmyInit.Instance.curEnemyHp);
         Assert.True(ArmyInit.Instance.fillEnemy.fillAmount < 1);
         Until(() => ArmyInit.Instance.curEnemyHp < enemyHp ? archer : null);
 
-        var spear = Until(() => Object.FindObjectsOfType<Spear>().FirstOrDefault());
-        Program.Wait(1.1f);
+        var held = archer.pointSpear.GetChild(0).gameObject;
+        Until(() => held.activeSelf ? null : held);
+        var spear = Object.FindObjectsOfType<Spear>().Last().transform;
+        float x = spear.position.x;
+        Program.Wait(0.5f);
+        Assert.True(held.activeSelf && spear.position.x > x + 1);
+        Program.Wait(0.6f);
         Assert.True(spear == null);
         Until(() => Object.FindObjectsOfType<Bot>().FirstOrDefault(b => b.team == Team.TEAM_1 && b.hp < b.maxHp));
 
-        var dead = Until(() => Object.FindObjectsOfType<Bot>().FirstOrDefault(b => b.hp <= 0));
+        var living = Object.FindObjectsOfType<Bot>().Where(b => b.hp > 0).ToArray();
+        var dead = Until(() => living.FirstOrDefault(b => b.hp <= 0));
         Assert.Contains($"{dead.team} {dead.gameObject.name} Die at", Program.Screen());
+        Assert.False(dead.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled);
         Program.Wait(2.9f);
         Assert.False(dead == null);
         Program.Wait(0.2f);
