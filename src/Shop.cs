@@ -62,8 +62,10 @@ public class Shop : MonoBehaviour
 
         Music.Instance.source.mute = false;
 
-        // Keeps the cooldown start across scene loads; -1000 means no recent video.
+        // Keeps the cooldown start across scene loads; -1000 means no recent video. A time ahead of
+        // the clock is left from a launch that ended without OnApplicationQuit.
         timeRewClicked = PlayerPrefs.GetFloat("timeR", -1000);
+        if (timeRewClicked > Time.time) timeRewClicked = -1000;
 
         count = new int[5];
         // Deferred so the text is set after GameController.Start has loaded the saved coins.

@@ -27,9 +27,8 @@ public class Spear : MonoBehaviour
         if(Time.frameCount % 10 == 0)
         {
             Debug.DrawRay(transform.position, rb.velocity * 1, Color.red);
-            // The second argument is a direction, so this casts toward the sum of position and
-            // forward, not along the flight path.
-            if (Physics.Raycast(transform.position, transform.position + Vector3.forward, 10))
+            // Casts along the flight path, as drawn above.
+            if (Physics.Raycast(transform.position, rb.velocity, 10))
             {
                 Destroy(gameObject);
             }

@@ -18,6 +18,7 @@ public class UIController : MonoBehaviour
     public GameObject win;
 
     int temp_coins;
+    bool isRewarded;
 
     public void MenuGo()
     {
@@ -87,18 +88,20 @@ public class UIController : MonoBehaviour
         pauseCanvas.enabled = false;
         mainCanvas.enabled = true;
         pause.SetActive(false);
+        // The enemy army is bought anew, so its price is counted afresh.
+        GameController.Instance.coinsEnemy = 0;
         SceneManager.LoadScene("Game");
     }
 
 
     public void RewardCoins()
     {
-        if (UnityEngine.Advertisements.Advertisement.IsReady("rewardedVideo"))
+        if (!isRewarded && UnityEngine.Advertisements.Advertisement.IsReady("rewardedVideo"))
         {
+            isRewarded = true;
             UnityEngine.Advertisements.Advertisement.Show("rewardedVideo");
 
-            // Adds the win amount once more, then doubles the shown total; repeated presses keep
-            // adding the last shown amount.
+            // Adds the win amount once more, then doubles the shown total; only the first press pays.
             GameController.Instance.coinsGl += temp_coins;
             temp_coins *= 2;
             UpdateCoinsTxt();

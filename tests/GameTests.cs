@@ -239,6 +239,7 @@ public class GameTests : IDisposable
         int payout = Win();
         int coins = Controller.coinsGl;
         Assert.Contains($"coinsWin: +${2 * payout}", Do("press reward"));
+        Assert.Contains($"coinsWin: +${2 * payout}", Do("press reward"));
         Assert.Equal(coins + payout, Controller.coinsGl);
         var shop = Do("press next");
         Assert.Equal(coins + payout, PlayerPrefs.GetInt("coins"));
@@ -258,6 +259,7 @@ public class GameTests : IDisposable
         Do("press pause", "press restart");
         Assert.True(first == null);
         Assert.Equal("unit0", Units(Team.TEAM_1).Single().gameObject.name);
+        Assert.Equal(Units(Team.TEAM_2).Sum(b => b.points), Controller.coinsEnemy);
         Assert.Contains("== Shop ==", Do("press pause", "press menu"));
         Assert.Empty(Controller.typeArmy);
         Assert.Equal(50, Controller.coinsGl);
