@@ -158,8 +158,7 @@ public class Shop : MonoBehaviour
             {
                 if (rewBtn.interactable)
                     rewBtn.interactable = false;
-                // Countdown uses 60 directly, matching timeRewDelay.
-                rewSeconds.text = "wait " + ((int)((timeRewClicked + 60) - Time.time)).ToString() + "s";
+                rewSeconds.text = "wait " + ((int)((timeRewClicked + timeRewDelay) - Time.time)).ToString() + "s";
             }
         }
     }

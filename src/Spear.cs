@@ -26,7 +26,7 @@ public class Spear : MonoBehaviour
     {
         if(Time.frameCount % 10 == 0)
         {
-            Debug.DrawRay(transform.position, rb.velocity * 1, Color.red);
+            Debug.DrawRay(transform.position, rb.velocity, Color.red);
             // Casts along the flight path, as drawn above.
             if (Physics.Raycast(transform.position, rb.velocity, 10))
             {
